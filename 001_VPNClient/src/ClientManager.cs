@@ -210,6 +210,17 @@ namespace VPNClient
     /// </summary>
     internal class DeviceTreeNode
     {
+        /// <summary>
+        /// Gateway status as the server and MQTT send it; values below Offline are unknown.
+        /// </summary>
+        public enum Status
+        {
+            Unknown = 0,
+            Offline = 2,
+            Online = 3,
+            Connected = 4
+        }
+
         public string name {  get; set; }
         public bool connected { get; set; }
         public int status {  get; set; }

@@ -58,6 +58,8 @@ namespace VPNClient
             this.tabLog1 = new VPNClient.TabLog();
             this.tabLanguage = new System.Windows.Forms.TabPage();
             this.tabLanguage1 = new VPNClient.TabLanguage();
+            this.menuAbout = new System.Windows.Forms.ContextMenuStrip();
+            this.aboutSELMERIAPnPVPNCloudClientAToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.pnlMenu.SuspendLayout();
             this.tabCtrl.SuspendLayout();
             this.tabSignIn.SuspendLayout();
@@ -443,6 +445,12 @@ namespace VPNClient
             this.Name = "MainForm";
             this.Text = "Selmeria Remote Connect Client " + System.Configuration.ConfigurationManager.AppSettings["VERSION"] + System.Configuration.ConfigurationManager.AppSettings["VERSION_DESCRIPTION"] + "";
             this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.MainForm_FormClosing);
+            // aboutSELMERIAPnPVPNCloudClientAToolStripMenuItem, in the form's right-click menu
+            this.aboutSELMERIAPnPVPNCloudClientAToolStripMenuItem.Name = "aboutSELMERIAPnPVPNCloudClientAToolStripMenuItem";
+            this.aboutSELMERIAPnPVPNCloudClientAToolStripMenuItem.Text = "About";
+            this.aboutSELMERIAPnPVPNCloudClientAToolStripMenuItem.Click += new System.EventHandler(this.aboutSELMERIAPnPVPNCloudClientAToolStripMenuItem_Click);
+            this.menuAbout.Items.Add(this.aboutSELMERIAPnPVPNCloudClientAToolStripMenuItem);
+            this.ContextMenuStrip = this.menuAbout;
             this.pnlMenu.ResumeLayout(false);
             this.tabCtrl.ResumeLayout(false);
             this.tabSignIn.ResumeLayout(false);
@@ -488,5 +496,7 @@ namespace VPNClient
         private System.Windows.Forms.Button btnDeviceList;
         private System.Windows.Forms.Button btnOption;
         private System.Windows.Forms.Button btnUsage;
+        private System.Windows.Forms.ContextMenuStrip menuAbout;
+        private System.Windows.Forms.ToolStripMenuItem aboutSELMERIAPnPVPNCloudClientAToolStripMenuItem;
     }
 }
