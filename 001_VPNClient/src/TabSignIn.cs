@@ -40,7 +40,7 @@ namespace VPNClient
             txtUser = boxes[2];
             txtPassword = boxes[3];
             txtPassword.UseSystemPasswordChar = true;
-            btnSignIn = new Button { Name = "btnSignIn", Text = "Sign In", BackColor = Color.CadetBlue, ForeColor = Color.White, Location = new Point(300, 280), Size = new Size(120, 33) };
+            btnSignIn = new Button { Name = "btnSignInOut", Text = "Sign In", BackColor = Color.CadetBlue, ForeColor = Color.White, Location = new Point(300, 280), Size = new Size(120, 33) };
             btnSignIn.Click += btnSignIn_Click;
             pnlSignIn.Controls.Add(btnSignIn);
             Controls.Add(pnlSignIn);

@@ -129,17 +129,17 @@ namespace BrightIdeasSoftware
             }
         }
 
-        public bool CanExpand(object model)
+        private bool CanExpand(object model)
         {
             return model != null && CanExpandGetter != null && CanExpandGetter(model);
         }
 
-        public bool IsExpanded(object model)
+        private bool IsExpanded(object model)
         {
             return model != null && m_expanded.Contains(model);
         }
 
-        public void Expand(object model)
+        private void Expand(object model)
         {
             if (CanExpand(model) && m_expanded.Add(model))
                 Rebuild();
@@ -157,7 +157,7 @@ namespace BrightIdeasSoftware
             Rebuild();
         }
 
-        public void ToggleExpansion(object model)
+        private void ToggleExpansion(object model)
         {
             if (IsExpanded(model))
                 Collapse(model);
@@ -178,17 +178,8 @@ namespace BrightIdeasSoftware
             }
         }
 
-        /// <summary>The models of the visible rows, top to bottom.</summary>
-        public IList<object> VisibleModels()
-        {
-            List<object> list = new List<object>();
-            foreach (ListViewItem item in Items)
-                list.Add(((Row)item).Model);
-            return list;
-        }
-
         /// <summary>Column index and model under a client point; column -1 and null when none.</summary>
-        public int HitTestCell(Point pt, out object model, out bool onExpander)
+        private int HitTestCell(Point pt, out object model, out bool onExpander)
         {
             model = null;
             onExpander = false;
@@ -259,7 +250,7 @@ namespace BrightIdeasSoftware
         {
             if (UseFiltering && m_filter != null && !m_filter.Filter(model))
                 return;
-            Row row = new Row { Model = model, Level = level };
+            Row row = new Row { Model = model, Level = level, Tag = model };
             FillTexts(row);
             Items.Add(row);
             if (IsExpanded(model) && CanExpand(model) && ChildrenGetter != null)
