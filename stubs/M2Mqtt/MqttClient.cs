@@ -169,9 +169,7 @@ namespace uPLibrary.Networking.M2Mqtt
                     }
                     else if (type == 9)
                     {
-                        var granted = new byte[b.Length - 2];
-                        Array.Copy(b, 2, granted, 0, granted.Length);
-                        MqttMsgSubscribed?.Invoke(this, new MqttMsgSubscribedEventArgs((ushort)(b[0] << 8 | b[1]), granted));
+                        MqttMsgSubscribed?.Invoke(this, new MqttMsgSubscribedEventArgs());
                     }
                 }
             }
@@ -269,15 +267,8 @@ namespace uPLibrary.Networking.M2Mqtt.Messages
         public byte[] Message { get; }
     }
 
+    // SUBACK arrived; the caller only checks the type.
     public class MqttMsgSubscribedEventArgs : EventArgs
     {
-        public MqttMsgSubscribedEventArgs(ushort messageId, byte[] grantedQoSLevels)
-        {
-            MessageId = messageId;
-            GrantedQoSLevels = grantedQoSLevels;
-        }
-
-        public ushort MessageId { get; }
-        public byte[] GrantedQoSLevels { get; }
     }
 }

@@ -68,6 +68,8 @@ namespace VPNClient.Tests
         static void FileDialog(string path)
         {
             Form dialog = WaitForm<Form>(f => f.GetType().Name == "DialogForm");
+            // Mono's file dialog can deadlock when it closes while still filling its file view.
+            Thread.Sleep(3000);
             Do(() =>
             {
                 dialog.Controls.OfType<ComboBox>().First(c => c.Text.EndsWith(".lst")).Text = path;
