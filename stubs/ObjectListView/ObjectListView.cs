@@ -329,7 +329,8 @@ namespace BrightIdeasSoftware
                 g.DrawImage(image, r.X + (r.Width - image.Width) / 2, r.Y + (r.Height - image.Height) / 2, image.Width, image.Height);
                 return;
             }
-            ListViewItem.ListViewSubItem sub = new ListViewItem.ListViewSubItem(row, column.GetText(row.Model), ForeColor, BackColor, Font);
+            // No owner: FormatCell setting its Font or ForeColor must not invalidate the row again.
+            ListViewItem.ListViewSubItem sub = new ListViewItem.ListViewSubItem(null, column.GetText(row.Model), ForeColor, BackColor, Font);
             if (UseCellFormatEvents && FormatCell != null)
                 FormatCell(this, new FormatCellEventArgs { ColumnIndex = e.ColumnIndex, Model = row.Model, SubItem = sub });
             TextFormatFlags flags = TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix;
