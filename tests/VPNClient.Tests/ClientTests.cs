@@ -224,6 +224,8 @@ namespace VPNClient.Tests
             {
                 Click("btnSnapshot");
                 Assert.Equal("Save as Default: Device List status has been saved as default.", Popup());
+                // The popup comes first; the file is written once it is closed.
+                Until(() => File.Exists(snapshot), "snapshot file");
                 SignOut();
                 SignInAlice();
                 Assert.True(Connected(G1) && Connected(G2) && !Connected(G4));
