@@ -1,4 +1,4 @@
-// Stands in for the installer that registers MELRAVEXService (JaltaRel.exe --install / --uninstall).
+// The installer that JaltaRel.exe --install / --uninstall runs to register or remove MELRAVEXService.
 using System.ComponentModel;
 using System.Configuration.Install;
 using System.ServiceProcess;

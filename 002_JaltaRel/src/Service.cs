@@ -1,4 +1,4 @@
-// Stands in for MELRAVEXService, the service that the client's Sender signals and feeds through a pipe.
+// MELRAVEXService: carries out the network commands that the client's Sender signals and feeds through a pipe.
 using System;
 using System.Diagnostics;
 using System.IO;
