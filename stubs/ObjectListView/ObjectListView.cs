@@ -10,7 +10,7 @@ namespace BrightIdeasSoftware
 {
     public class OLVColumn : ColumnHeader
     {
-        public enum ButtonSizingMode { FixedBounds, CellBounds, TextBounds }
+        public enum ButtonSizingMode { CellBounds }
 
         public Func<object, object> AspectGetter { get; set; }
         public Func<object, object> ImageGetter { get; set; }
