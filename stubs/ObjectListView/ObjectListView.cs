@@ -63,7 +63,7 @@ namespace BrightIdeasSoftware
 
         private class Row : ListViewItem
         {
-            public object Model;
+            public object Model { get => Tag; set => Tag = value; }
             public int Level;
         }
 
@@ -250,7 +250,7 @@ namespace BrightIdeasSoftware
         {
             if (UseFiltering && m_filter != null && !m_filter.Filter(model))
                 return;
-            Row row = new Row { Model = model, Level = level, Tag = model };
+            Row row = new Row { Model = model, Level = level };
             FillTexts(row);
             Items.Add(row);
             if (IsExpanded(model) && CanExpand(model) && ChildrenGetter != null)

@@ -79,13 +79,13 @@ namespace VPNClient.Tests
 
         static void Publish(string topic, object message, Func<bool> done)
         {
-            string json = JsonConvert.SerializeObject(message).Replace("\"", "\\\"");
+            string json = JsonConvert.SerializeObject(message);
             Stopwatch watch = Stopwatch.StartNew();
             while (!Get(done))
             {
                 // The client subscribes a few seconds after it connects: publish until it acts.
                 Assert.True(watch.ElapsedMilliseconds < 30000, "no reaction to " + json);
-                Run("mosquitto_pub", $"--cafile {Ca} -h localhost -p {Environment.GetEnvironmentVariable("MQTT_PORT") ?? "8883"} -t {topic} -m \"{json}\"");
+                Run("mosquitto_pub", $"--cafile {Ca} -h localhost -p {MqttPort} -t {topic} -s", json);
                 Thread.Sleep(1500);
             }
         }

@@ -20,26 +20,29 @@ namespace VPNClient.Tests
     static class Gui
     {
         public static readonly string State = Environment.GetEnvironmentVariable("MRC_STATE") ?? "/tmp/mrc-stubs";
-        public static MainForm Main;
+        public static readonly string MqttPort = Environment.GetEnvironmentVariable("MQTT_PORT") ?? "8883";
         public static readonly VPNCloudService Service = VPNCloudService.GetInstance();
+        // Started by the first test that needs the window, so MqttTests run without it.
+        static readonly Lazy<MainForm> main = new Lazy<MainForm>(Show);
+        public static MainForm Main => main.Value;
 
-        static Gui()
+        static MainForm Show()
         {
             File.WriteAllText("client.cfg", JsonConvert.SerializeObject(new { server = Environment.GetEnvironmentVariable("MRC_SERVER") ?? "127.0.0.1:8080", group = "demo", uid = "alice", pwd = "alice123", save_pwd = true, start_as_service = true }));
             ManualResetEventSlim shown = new ManualResetEventSlim();
-            MainForm main = null;
-            // The UI thread must not touch this class's statics while this constructor runs.
+            MainForm form = null;
+            // The UI thread must not touch Main while this runs.
             Thread ui = new Thread(() =>
             {
-                main = MainForm.GetInstance();
-                main.Shown += (s, e) => shown.Set();
-                Application.Run(main);
+                form = MainForm.GetInstance();
+                form.Shown += (s, e) => shown.Set();
+                Application.Run(form);
             });
             ui.SetApartmentState(ApartmentState.STA);
             ui.IsBackground = true;
             ui.Start();
             Assert.True(shown.Wait(60000), "main window not shown");
-            Main = main;
+            return form;
         }
 
         public static T Get<T>(Func<T> f) => (T)Main.Invoke(f);
@@ -124,10 +127,15 @@ namespace VPNClient.Tests
 
         public static string Log() => File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(Sender).Assembly.Location), "Logs", "bgsrv_logs.txt"));
 
-        public static int Run(string file, string args)
+        public static int Run(string file, string args, string input = null)
         {
-            using (Process p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true }))
+            using (Process p = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true, RedirectStandardInput = input != null }))
             {
+                if (input != null)
+                {
+                    p.StandardInput.Write(input);
+                    p.StandardInput.Close();
+                }
                 p.StandardOutput.ReadToEnd();
                 p.WaitForExit();
                 return p.ExitCode;

@@ -1,8 +1,8 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Threading.Tasks;
 using Xunit;
+using static VPNClient.Tests.Gui;
 
 namespace VPNClient.Tests
 {
@@ -11,9 +11,6 @@ namespace VPNClient.Tests
     /// </summary>
     public class MqttTests
     {
-        private static readonly string State = Environment.GetEnvironmentVariable("MRC_STATE") ?? "/tmp/mrc-stubs";
-        private static readonly string Port = Environment.GetEnvironmentVariable("MQTT_PORT") ?? "8883";
-
         [Fact]
         public async Task ConnectsWithTheCaAndReceivesGroupMessages()
         {
@@ -26,10 +23,10 @@ namespace VPNClient.Tests
             try
             {
                 string pem = File.ReadAllText(Path.Combine(State, "ca.pem"));
-                await service.ConnectM2MQTTServer(service.CreateMqttConfigs("127.0.0.1", group, Guid.NewGuid().ToString(), "localhost:" + Port, "pw", pem));
+                await service.ConnectM2MQTTServer(service.CreateMqttConfigs("127.0.0.1", group, Guid.NewGuid().ToString(), "localhost:" + MqttPort, "pw", pem));
                 Assert.True(connected);
 
-                Run("mosquitto_pub", $"--cafile {State}/ca.pem -h localhost -p {Port} -t /group/{group} -s",
+                Run("mosquitto_pub", $"--cafile {State}/ca.pem -h localhost -p {MqttPort} -t /group/{group} -s",
                     "{\"error\":false,\"msg\":{\"action\":6,\"gwUuid\":\"g1\"}}");
                 Assert.Same(received.Task, await Task.WhenAny(received.Task, Task.Delay(5000)));
                 MqttResponse response = await received.Task;
@@ -54,7 +51,7 @@ namespace VPNClient.Tests
             {
                 Run("openssl", $"req -x509 -newkey rsa:2048 -nodes -days 1 -subj /CN=other-ca -keyout {dir}/ca.key -out {dir}/ca.pem");
                 string pem = File.ReadAllText(Path.Combine(dir, "ca.pem"));
-                await service.ConnectM2MQTTServer(service.CreateMqttConfigs("127.0.0.1", "g", "c", "localhost:" + Port, "pw", pem));
+                await service.ConnectM2MQTTServer(service.CreateMqttConfigs("127.0.0.1", "g", "c", "localhost:" + MqttPort, "pw", pem));
                 Assert.False(connected);
                 Assert.False(VPNCloudMqttService.GetMqttClient().IsConnected);
             }
@@ -62,23 +59,6 @@ namespace VPNClient.Tests
             {
                 service.ResetMqttClient();
                 Directory.Delete(dir, true);
-            }
-        }
-
-        private static void Run(string file, string args, string input = null)
-        {
-            var info = new ProcessStartInfo(file, args)
-            {
-                UseShellExecute = false, RedirectStandardInput = input != null, RedirectStandardError = true
-            };
-            using (var process = Process.Start(info))
-            {
-                if (input != null)
-                {
-                    process.StandardInput.Write(input);
-                    process.StandardInput.Close();
-                }
-                process.WaitForExit(30000);
             }
         }
     }
