@@ -96,7 +96,7 @@ def client_call(path, q):
         return {"error": False}
     if path == "group":
         gws = [dict({k: w[k] for k in GW_KEYS if k in w},
-                    Devices=[{k: d[k] for k in DEV_KEYS if k in d} for d in w.get("Devices", [])])
+                    Devices=[{k: d[k] for k in DEV_KEYS if k in d} for d in w["Devices"]] if "Devices" in w else None)
                for w in g["gateways"]]
         return {"error": False, "name": g["name"], "network": g["network"], "show_localip": g["show_localip"],
                 "max_connection": g["max_connection"], "licenseNode": g["licenseNode"],

@@ -27,8 +27,8 @@ namespace VPNClient
         }
 
         /// <summary>
-        /// Never returns an exception: any read or parse failure yields defaults with type 2 and an
-        /// empty server.
+        /// Never returns an exception: any read or parse failure, or an empty file, yields defaults
+        /// with type 2 and an empty server.
         /// </summary>
         private ClientConfig LoadConfig()
         {
@@ -37,11 +37,12 @@ namespace VPNClient
             {
                 // Relative path, so the file is resolved against the current working directory,
                 // not the executable folder.
-                StreamReader reader = new StreamReader(m_filename);
-                // An empty file deserializes to null, which is returned as is and reaches callers
-                // of GetConfig.
-                cfg = JsonConvert.DeserializeObject<ClientConfig>(reader.ReadToEnd());
-                reader.Close();
+                using (StreamReader reader = new StreamReader(m_filename))
+                {
+                    // An empty file deserializes to null, which takes the defaults below.
+                    cfg = JsonConvert.DeserializeObject<ClientConfig>(reader.ReadToEnd()) ?? throw new InvalidDataException(m_filename + " is empty.");
+                    reader.Close();
+                }
             }
             catch (Exception e)
             {
@@ -67,10 +68,12 @@ namespace VPNClient
             try
             {
                 string sConfig = JsonConvert.SerializeObject(config);
-                StreamWriter writer = new StreamWriter(m_filename);
-                writer.Write(sConfig);
-                writer.Flush();
-                writer.Close();
+                using (StreamWriter writer = new StreamWriter(m_filename))
+                {
+                    writer.Write(sConfig);
+                    writer.Flush();
+                    writer.Close();
+                }
             }
             catch (Exception e)
             {

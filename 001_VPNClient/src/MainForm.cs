@@ -381,9 +381,9 @@ namespace VPNClient
 
             }
 
-            // This repeats the FormClosing sequence, so it may run after that handler has already
-            // done it.
-            if (!m_service.IsTailscaleConn())
+            // This repeats the FormClosing sequence for a Tailscale still connected, for example
+            // when that handler did not run.
+            if (m_service.IsTailscaleConn())
             {
                 m_service.DisconnectTailscale();
 

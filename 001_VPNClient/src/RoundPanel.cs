@@ -36,6 +36,8 @@ namespace VPNClient
             // Union with the same path leaves the region unchanged.
             region.Union(gp);
             this.Region = region;
+            gp.Dispose();
+            p.Dispose();
         }
 
         /// <summary>

@@ -222,8 +222,7 @@ namespace VPNClient
                     catch (Exception)
                     {
                         // Any failure, including a pipe timeout, retries the same task with no
-                        // limit.
-                        continue;
+                        // limit, after the poll interval below.
                     }
                 }
                 // 10 ms poll interval between queue checks.
@@ -289,10 +288,12 @@ namespace VPNClient
                 // Signals the Windows service with a custom command number; the parameters follow
                 // over the pipe.
                 WriteEventLogs(string.Format("Send command \"{0}\" to MELRAVEXService", cmd));
-                ServiceController sc = new ServiceController("MELRAVEXService");
-                // ServiceController.ExecuteCommand accepts only 128 to 255 and throws otherwise;
-                // the worker then retries.
-                sc.ExecuteCommand(cmd);
+                using (ServiceController sc = new ServiceController("MELRAVEXService"))
+                {
+                    // ServiceController.ExecuteCommand accepts only 128 to 255 and throws otherwise;
+                    // the worker then retries.
+                    sc.ExecuteCommand(cmd);
+                }
         }
 
         #region Send parameters to pipe
@@ -324,8 +325,9 @@ namespace VPNClient
                             sw.WriteLine(param[i]);
                             sw.Flush();
                         }
-                        // Get response value
-                        response = Convert.ToInt32(sr.ReadLine());
+                        // Get response value; a pipe closed with no line throws, so the task
+                        // is sent again.
+                        response = int.Parse(sr.ReadLine());
                         WriteEventLogs(string.Format($"SendParam response code: {response}"));
                     }
 

@@ -27,6 +27,10 @@ namespace VPNClient
         /// </summary>
         private Task<ActivationResponse> async_responce;
 
+        // Name cell fonts, shared by every cell format.
+        private static readonly Font deviceFont = new Font("Verdana", 9, FontStyle.Regular);
+        private static readonly Font gatewayFont = new Font("Verdana", 9, FontStyle.Bold);
+
         /// <summary>
         /// The static initializer builds one instance, and every later construction overwrites it,
         /// so GetInstance returns the newest tab.
@@ -45,7 +49,7 @@ namespace VPNClient
             this.treeListViewDevice.CanExpandGetter = delegate (object x) {
                 DeviceTreeNode node = (DeviceTreeNode)x;
                 if (node.gateway != null) {
-                    if (node.gateway.Devices.Count > 0) {
+                    if (node.gateway.Devices?.Count > 0) {
                         return true;
                     }
                 }
@@ -536,10 +540,10 @@ namespace VPNClient
                 {
                     DeviceTreeNode node = (DeviceTreeNode)e.Model;
                     if (node.gateway == null) {
-                        e.SubItem.Font = new Font("Verdana", 9, FontStyle.Regular);
+                        e.SubItem.Font = deviceFont;
                     }
                     else {
-                        e.SubItem.Font = new Font("Verdana", 9, FontStyle.Bold);
+                        e.SubItem.Font = gatewayFont;
                     }
                 }
                 else if (e.ColumnIndex == 3)
@@ -681,6 +685,7 @@ namespace VPNClient
                     gateway.gateway = cgateway;
                     gateway.connected = false;
                     nodes.Add(gateway);
+                    gateway.devices = new List<DeviceTreeNode>();
                     if (cgateway.Devices != null)
                     {
                         List<DeviceTreeNode> devices = new List<DeviceTreeNode>();
@@ -846,10 +851,10 @@ namespace VPNClient
         private void ReloadDeviceListWithSnapshot( List<DeviceTreeNode> list) {
             //list treenode
             Queue<String> activeQueue = new Queue<String>();
-            // activeQueue holds snapshot gateways still on the server, and subaciveQueue only
-            // those among them marked connected in the snapshot. So the Intersect below always
-            // equals the distinct subaciveQueue entries, and Except gives the gateways present but
-            // left unconnected in the snapshot.
+            // activeQueue holds snapshot gateways still on the server that the current list shows
+            // connected, and subaciveQueue those marked connected in the snapshot. So the
+            // Intersect below gives the gateways that stay connected, and Except those that the
+            // snapshot newly connects.
             Queue<String> subaciveQueue = new Queue<String>();
             // Gateways the snapshot leaves unconnected but the current list shows connected. They
             // are torn down before the connection count is taken.
@@ -869,7 +874,8 @@ namespace VPNClient
                     ClientGateway cgateway = group.Clients[j];
                     if (gateway.gateway.uuid == cgateway.uuid)
                     {
-                        activeQueue.Enqueue(gateway.uuid);
+                        if (lstOld != null && lstOld.Any(o => o.uuid == gateway.uuid && o.connected))
+                            activeQueue.Enqueue(gateway.uuid);
                         // The snapshot node is relinked to the server's gateway object, so later
                         // lookups see current server data.
                         gateway.gateway = cgateway;
@@ -944,7 +950,7 @@ namespace VPNClient
             // 1) Get old connected gateways
             var intersect = activeQueue.ToArray().Intersect(subaciveQueue.ToArray());
             // 2) Get new connected gateways
-            var except = activeQueue.ToArray().Except(subaciveQueue.ToArray());
+            var except = subaciveQueue.ToArray().Except(activeQueue.ToArray());
 
             // configure client to gw config
             String[] disconnectIds = disconnectQueue.ToArray();
@@ -1014,7 +1020,7 @@ namespace VPNClient
                         {
                             ClientGateway cgateway = group.Clients[j];
                             // reachable gateway uualid matching
-                            if (gateway.gateway.uuid == uuid)
+                            if (gateway.gateway.uuid == uuid && cgateway.uuid == uuid)
                             {
                                 // A gateway refused by Tunnel Control is marked unconnected and
                                 // its matching devices offline.
@@ -1070,10 +1076,12 @@ namespace VPNClient
                     if (filename != null)
                     {
                         // Get Device snapshot
-                        StreamReader sr = new StreamReader(filename);
-                        // Save devicelist
-                        snapshotList = JsonConvert.DeserializeObject<List<DeviceTreeNode>>(sr.ReadToEnd()); // reject get err
-                        sr.Close();
+                        using (StreamReader sr = new StreamReader(filename))
+                        {
+                            // Save devicelist
+                            snapshotList = JsonConvert.DeserializeObject<List<DeviceTreeNode>>(sr.ReadToEnd()); // reject get err
+                            sr.Close();
+                        }
                     }
                 }
                 catch (Exception ex)
@@ -1159,9 +1167,6 @@ namespace VPNClient
 
         private void btnSnapshot_Click(object sender, EventArgs e)
         {
-            // The success popup is shown before anything is written, so it appears even when there
-            // is no list or no filename.
-            m_service.ShowPopup("Save as Default", "Device List status has been saved as default.");
             // Save device list status to *.lst
             List<DeviceTreeNode> root = (List<DeviceTreeNode>)m_service.GetDeviceList();
             if (root != null) {
@@ -1176,6 +1181,7 @@ namespace VPNClient
                     sw.Write(serializeText);
                     sw.Flush();
 					sw.Close();
+                    m_service.ShowPopup("Save as Default", "Device List status has been saved as default.");
 				}
                 else {
                     m_service.ShowPopup("Save as Default", "Save as default failure.");
@@ -1197,7 +1203,6 @@ namespace VPNClient
                     {
                         StreamWriter sw = new StreamWriter(saveFileDlg.FileName);
                         // Save as wraps the list with the client id, which Load requires to match.
-                        // Write errors are swallowed without a message.
                         ListFile listFile = m_service.GenListFile(m_service.GetClientId(), root);
                         var fileText = JsonConvert.SerializeObject(listFile);
                         sw.Write(fileText);
@@ -1206,6 +1211,7 @@ namespace VPNClient
                     }
                     catch (Exception)
                     {
+                        m_service.ShowPopup("Save device list", "The device list saves failed. Please check the file location.");
                     }
                 }
             }
@@ -1219,10 +1225,13 @@ namespace VPNClient
                 List<DeviceTreeNode> list;
                 try
                 {
-                    StreamReader sr = new StreamReader(openFileDlg.FileName);
-                    ListFile loadFile = JsonConvert.DeserializeObject<ListFile>(sr.ReadToEnd());
-                    list = loadFile.devices;
-                    sr.Close();
+                    ListFile loadFile;
+                    using (StreamReader sr = new StreamReader(openFileDlg.FileName))
+                    {
+                        loadFile = JsonConvert.DeserializeObject<ListFile>(sr.ReadToEnd());
+                        list = loadFile.devices;
+                        sr.Close();
+                    }
                     // A file from another client id is refused, and one with no devices is
                     // silently ignored. Any exception, including one from applying the list, shows
                     // the generic failure popup.
@@ -1301,12 +1310,12 @@ namespace VPNClient
                                 m_opvnTunnelUuid = nodes[i].uuid;
                                 // close tun0 for device connection
                                 m_service.DisconnectVPN();
-                                // ConnectOVPN runs on the thread pool without being awaited, and
-                                // the lambda reads m_opvnTunnelUuid when it runs, not when it is
-                                // queued.
+                                // ConnectOVPN runs on the thread pool without being awaited,
+                                // with the uuid picked now.
                                 Console.WriteLine("ConnectOVPN: " + m_opvnTunnelUuid);
+                                string tunnelUuid = m_opvnTunnelUuid;
                                 // Connect to new vpn server
-                                Task.Run(() => m_service.ConnectOVPN(m_opvnTunnelUuid, selectedOptionName));
+                                Task.Run(() => m_service.ConnectOVPN(tunnelUuid, selectedOptionName));
                             }
                         }
                     }

@@ -224,7 +224,6 @@ namespace VPNClient.Tests
             {
                 Click("btnSnapshot");
                 Assert.Equal("Save as Default: Device List status has been saved as default.", Popup());
-                // The popup comes first; the file is written once it is closed.
                 Until(() => File.Exists(snapshot), "snapshot file");
                 SignOut();
                 SignInAlice();
@@ -252,11 +251,10 @@ namespace VPNClient.Tests
 
             Click("btnLoad");
             FileDialog(path);
-            // The snapshot leaves more gateways unconnected than there are free nodes: the list
-            // code counts those as new connections and warns.
-            Assert.StartsWith("Tunnel Control: Unable to open the MRC Gateway tunnel because the maximum number", Popup());
+            // Only the one gateway that the list opens counts against the free nodes: no popup.
             Until(() => Connected(G1), "list loaded");
             Assert.Equal(1, OpenOnServer());
+            Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f.GetType().Name == "MessageBoxForm");
 
             File.WriteAllText(path, File.ReadAllText(path).Replace(Service.GetClientId(), "another-client"));
             Click("btnLoad");
@@ -290,7 +288,9 @@ namespace VPNClient.Tests
             Assert.False(Node(G1).gateway.enable);
             Publish(topic, new { error = false, msg = new { action = 7, gwUuid = G1, gwStatus = 3 } }, () => Node(G1).enable);
             var list = Get(() => Service.GetDeviceList());
+            // Lab-Gateway comes without a device list.
             Publish(topic, new { error = false, msg = new { action = 11 } }, () => Service.GetDeviceList() != list);
+            Assert.Empty(Node(G6).devices);
             Publish(topic + "/client", new { error = false, msg = new { action = 8 } }, () => Application.OpenForms.Cast<Form>().Any(f => f.GetType().Name == "MessageBoxForm"));
             Assert.StartsWith("Logout: ", Popup());
             Until(() => !Service.IsSignedIn(), "signed out by the server");

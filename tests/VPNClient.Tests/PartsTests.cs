@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text.RegularExpressions;
+using System.Threading;
 using Newtonsoft.Json;
 using Xunit;
 using static VPNClient.Tests.Gui;
@@ -9,8 +12,8 @@ using static VPNClient.Tests.Gui;
 namespace VPNClient.Tests
 {
     /// <summary>
-    /// The parts that the client's jobs rest on: Sender's log, client.cfg, the virtual IP rule, the
-    /// service registration at start, and JaltaRel's crash log.
+    /// The parts that the client's jobs rest on: Sender's log and retries, client.cfg, the virtual
+    /// IP rule, the service registration at start, and JaltaRel's crash log.
     /// </summary>
     public class PartsTests
     {
@@ -35,6 +38,27 @@ namespace VPNClient.Tests
             Assert.DoesNotContain("bgsrv_logs_20200102000000.txt", backups);
             Assert.EndsWith("Message: rotated above 5 MB" + Environment.NewLine, File.ReadAllText(log));
             Assert.True(new FileInfo(log).Length < 100);
+        }
+
+        [Fact]
+        public void SenderWaitsBetweenRetriesOfAFailedSend()
+        {
+            Assert.NotNull(Main);
+            Sender sender = new Sender(Service);
+            int Tries() => Regex.Matches(Log(), "Send command \"133\"").Count;
+            int before = Tries();
+            // Without the service the send fails at once, and the task stays at the head.
+            sender.SetTask(133, new[] { "10.1.2.3", "255.255.255.255", "10.8.0.101" });
+            Thread.Sleep(1000);
+            Assert.InRange(Tries() - before, 1, 150);
+
+            var queue = (Queue<Tuple<int, string[]>>)typeof(Sender).GetField("taskMgmt", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(sender);
+            var gate = (ReaderWriterLockSlim)typeof(Sender).GetField("lock_", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            gate.EnterWriteLock();
+            queue.Clear();
+            queue.Enqueue(Tuple.Create(-1, (string[])null));
+            gate.ExitWriteLock();
+            sender.waitWorker();
         }
 
         [Fact]
