@@ -254,7 +254,7 @@ namespace VPNClient.Tests
             // Only the one gateway that the list opens counts against the free nodes: no popup.
             Until(() => Connected(G1), "list loaded");
             Assert.Equal(1, OpenOnServer());
-            Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f.GetType().Name == "MessageBoxForm");
+            Assert.False(Get(() => Application.OpenForms.Cast<Form>().Any(f => f.GetType().Name == "MessageBoxForm")));
 
             File.WriteAllText(path, File.ReadAllText(path).Replace(Service.GetClientId(), "another-client"));
             Click("btnLoad");
