@@ -335,7 +335,7 @@ namespace VPNClient
         {            
             String[] arg1 = { "openvpn" };
 
-            m_service.sender.SetTask(136, arg1);
+            m_service.sender.SetTask((int)CmdList.cmds.delProc, arg1);
 
         }
 
@@ -343,14 +343,14 @@ namespace VPNClient
         {          
             String[] arg1 = { "v2ray" };
 
-            m_service.sender.SetTask(136, arg1);
+            m_service.sender.SetTask((int)CmdList.cmds.delProc, arg1);
         }
 
         private void Ssh_kill()
         {
             String[] arg1 = { "ssh" };
 
-            m_service.sender.SetTask(136, arg1);
+            m_service.sender.SetTask((int)CmdList.cmds.delProc, arg1);
         }
 
 
@@ -365,7 +365,7 @@ namespace VPNClient
                 try
                 {
                     m_service.ClearDeviceRoute();
-                    m_service.sender.SetTask(-1, null);
+                    m_service.sender.SetTask((int)CmdList.cmds.shutDown, null);
                     // Routes are cleared before task -1 is queued, and then the worker is awaited.
                     m_service.sender.waitWorker();
                 }

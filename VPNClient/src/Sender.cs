@@ -192,7 +192,7 @@ namespace VPNClient
                         string[] param = currentTask.Item2;
 
                         // Disconnect request, then break out of loop, and then exit the thread.
-                        if (cmd == -1)
+                        if (cmd == (int)CmdList.cmds.shutDown)
                         {
                             return; // Ends the task with a disconnect command
                         }

@@ -154,21 +154,21 @@ namespace VPNClient
             switch (action) 
             {
                 // Gateway connect/disconnect
-                case 1:     // GW_ONLINE
-                case 2:     // GW_OFFLINE
-                case 3:     // GW_CONNECTING
-                case 4:     // GW_CONNECTED
-                case 5:     // GW_DISCONNECTING
-                case 6:     // GW_DISABLED
-                case 7:     // GW_ENABLED
-                case 12:    // GW_LICENSE_UPDATED
+                case MqttActionType.DEACTIVATED:
+                case MqttActionType.OFFLINE:
+                case MqttActionType.ONLINE:
+                case MqttActionType.CONNECT:
+                case MqttActionType.DISCONNECT:
+                case MqttActionType.DISABLE:
+                case MqttActionType.ENABLE:
+                case MqttActionType.ACTIVE_DISCONNECT:
                     UpdateDeviceList(payload);
                     break;
-                case 9:     // GW_START_MANUAL_MAPPING
+                case MqttActionType.TUNNEL_CTRL_FAIL:
                     break;
                 // Device Update   type=10 when route table automapping set disable
-                case 10:
-                case 11:    // type=11 when route table automapping set enable or manualmapping update/insert/delete.
+                case MqttActionType.UPDATE_DEVICE:
+                case MqttActionType.UPDATE_GATEWAY:    // type=11 when route table automapping set enable or manualmapping update/insert/delete.
                     // Route-table changes rebuild the whole tree, but only while signed in.
                     if(m_service.IsSignedIn()){
                         ReloadDeviceList(); 
@@ -188,7 +188,7 @@ namespace VPNClient
             switch (action)
             {
                 // USER_LICENSE_UPDATED capacity related nodes set 0 UUIDs
-                case 8:     // DEV_LICENSE_UPDATED                    
+                case MqttActionType.KICK:
                     m_service.ShowPopup("Logout", "Connected node related license status is updated. Please sign in MRC client sw again.");
                     signin.MqttSignOut();
                     break;
@@ -317,24 +317,24 @@ namespace VPNClient
             // Gateway node only (no child update)
             String dev_uuid = payload.msg.gwUuid;
             DeviceTreeNode.Status status = (DeviceTreeNode.Status)payload.msg.gwStatus;
-            int action = payload.msg.action;    // 3:GW_CONNECTING, 4:GW_CONNECTED, 1:GW_ONLINE
+            int action = payload.msg.action;
             bool setDisconnect = false;
             bool setEnable = true;
-            // Actions 6 (disabled), 1 (online) and 12 (license updated) drop the client's
-            // connection to the gateway. Only 6 and 7 change its enable flag, and 12 leaves the
-            // status untouched.
-            if (action == 6) {
+            // DISABLE, DEACTIVATED and ACTIVE_DISCONNECT drop the client's connection to the
+            // gateway. Only DISABLE and ENABLE change its enable flag, and ACTIVE_DISCONNECT leaves
+            // the status untouched.
+            if (action == MqttActionType.DISABLE) {
                 setDisconnect = true;
                 setEnable = false;
             }
-            if (action == 7) {
+            if (action == MqttActionType.ENABLE) {
                 setEnable = true;
             }
-            if (action == 1)
+            if (action == MqttActionType.DEACTIVATED)
             {
                 setDisconnect = true;
             }
-            if (action == 12) {
+            if (action == MqttActionType.ACTIVE_DISCONNECT) {
                 setDisconnect = true;
             }
             // A null gateway id or a negative status or action is only logged, and no node
@@ -381,7 +381,7 @@ namespace VPNClient
                                     }
                                 }
                             }
-                            if (action != 12)
+                            if (action != MqttActionType.ACTIVE_DISCONNECT)
                             {
                                 // Status 2 or below greys every device (status 0) and keeps its
                                 // real status in actual_status. A higher status copies it back.
@@ -390,7 +390,7 @@ namespace VPNClient
                                 lstNodes[i].status = (int)status;
                                 lstNodes[i].gateway.status = (int)status;
                                 // Set treenode device status
-                                if (lstNodes[i].gateway.status <= 2)
+                                if (lstNodes[i].gateway.status <= (int)DeviceTreeNode.Status.Offline)
                                 {
                                     for (int j = 0; j < lstNodes[i].devices.Count; j++)
                                     {
@@ -406,7 +406,7 @@ namespace VPNClient
                                     }
                                 }
                             }
-                            if (action == 6 || action == 7)
+                            if (action == MqttActionType.DISABLE || action == MqttActionType.ENABLE)
                             {
                                 lstNodes[i].enable = setEnable;
                                 lstNodes[i].gateway.enable = setEnable;
@@ -679,7 +679,7 @@ namespace VPNClient
                     gateway.tunnelControl = cgateway.tunnelControl;
                     gateway.status = cgateway.status;
                     // Status 0 is shown as 2, the offline icon row.
-                    if (cgateway.status == 0) gateway.status = 2;
+                    if (cgateway.status == 0) gateway.status = (int)DeviceTreeNode.Status.Offline;
                     gateway.vip = cgateway.vpnIp;
                     gateway.ip = "---";
                     gateway.gateway = cgateway;
@@ -692,7 +692,7 @@ namespace VPNClient
                         for (int i = 0; i < cgateway.Devices.Count; i++)
                         {
                             DeviceTreeNode device = new DeviceTreeNode();
-                            device.type = 0;
+                            device.type = ClientType.DEVICE;
                             device.connected = false;
                             device.enable = cgateway.enable;
                             device.name = gateway.gateway.Devices[i].name;
@@ -703,7 +703,7 @@ namespace VPNClient
                             if (gateway.gateway.Devices[i].healthCheck > 0)
                             {
                                 device.actual_status = cgateway.Devices[i].status;
-                                if (gateway.gateway.status >= 3)
+                                if (gateway.gateway.status >= (int)DeviceTreeNode.Status.Online)
                                 {
                                     device.status = device.actual_status;
                                 }
@@ -880,7 +880,7 @@ namespace VPNClient
                         // lookups see current server data.
                         gateway.gateway = cgateway;
                         gateway.status = cgateway.status;
-                        if (cgateway.status == 0) gateway.status = 2;
+                        if (cgateway.status == 0) gateway.status = (int)DeviceTreeNode.Status.Offline;
                         if (gateway.connected)
                         {
                             subaciveQueue.Enqueue(gateway.uuid);
@@ -927,7 +927,7 @@ namespace VPNClient
                             // A snapshot device not on the server is kept but shown offline.
                             if (l >= cgateway.Devices.Count)
                             {
-                                device.status = 2;      // offline
+                                device.status = (int)DeviceTreeNode.Status.Offline;
                             }
                         }
                         break;
@@ -936,10 +936,10 @@ namespace VPNClient
                 // A snapshot gateway not on the server is kept, with itself and all its devices
                 // offline.
                 if (j >= group.Clients.Count) {
-                    gateway.status = 2;      // offline
+                    gateway.status = (int)DeviceTreeNode.Status.Offline;
                     for (int k = 0; k < gateway.devices.Count; k++)
                     {
-                        gateway.devices[k].status = 2;
+                        gateway.devices[k].status = (int)DeviceTreeNode.Status.Offline;
                     }
                 }
             }
@@ -1034,7 +1034,7 @@ namespace VPNClient
                                     {
                                         if (device.name.Equals(gateway.gateway.Devices[l].name))
                                         {
-                                            device.status = 2;      // offline
+                                            device.status = (int)DeviceTreeNode.Status.Offline;
                                             device.connected = false;
                                             break;
                                         }
@@ -1150,7 +1150,7 @@ namespace VPNClient
                 DeviceTreeNode node = (DeviceTreeNode)x;
                 // Only gateway rows are filtered: device rows (type 0) and an empty filter always
                 // pass. Matching is case-sensitive, and every row needs a non-null name.
-                return (!node.name.Contains(txtFilter.Text) && node.type != 0 && txtFilter.Text != "") ? false : true;
+                return (!node.name.Contains(txtFilter.Text) && node.type != ClientType.DEVICE && txtFilter.Text != "") ? false : true;
             });
         }
 
