@@ -12,7 +12,6 @@ namespace VPNClient
         private Timer countdownTimer;
         private double time_stamp; //This value will store the remaining time in milliseconds
 
-        public delegate void EventHandler<TEventArgs>(object sender, TEventArgs e);
         public event EventHandler<string> OnTimechanged;
         public event EventHandler<string> OnTimeEnd;
 

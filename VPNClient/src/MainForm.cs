@@ -219,8 +219,7 @@ namespace VPNClient
 
         private void aboutSELMERIAPnPVPNCloudClientAToolStripMenuItem_Click(System.Object sender, System.EventArgs e)
         {
-            AboutBox A2 = new AboutBox();
-            A2.ShowDialog();
+            new AboutBox().ShowDialog();
         }
 
         public void ReloadInterface()

@@ -18,8 +18,6 @@ namespace VPNClient
             base.OnCreateControl();
             //定义圆角矩形长度,弧形角度90度
             int w = 7;
-            Color c = Color.Red;
-            Pen p = new Pen(c);
             //目标矩形,绘制区
             Rectangle rect = ClientRectangle;
             GraphicsPath gp = new GraphicsPath();
@@ -37,7 +35,6 @@ namespace VPNClient
             region.Union(gp);
             this.Region = region;
             gp.Dispose();
-            p.Dispose();
         }
 
         /// <summary>
@@ -46,8 +43,8 @@ namespace VPNClient
         /// </summary>
         private void Draw(Graphics graphics, Control control)
         {
-            float width = float.Parse(control.Width.ToString()) - 1.0f;
-            float height = float.Parse(control.Height.ToString()) - 1.0f;
+            float width = control.Width - 1.0f;
+            float height = control.Height - 1.0f;
 
             PointF[] shadowPoint =
             {

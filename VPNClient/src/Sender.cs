@@ -200,7 +200,7 @@ namespace VPNClient
                         SendCmd(cmd);
 
                         // Send task
-                        WriteEventLogs(string.Format($"cmd: {cmd}, param: {param[0]} {param[1]} {param[2]}"));
+                        WriteEventLogs($"cmd: {cmd}, param: {param[0]} {param[1]} {param[2]}");
                         int serviceResponse = SendParam(cmd, param);
                         // A non-zero response leaves the task at the head and it is sent again.
                         if (serviceResponse == 0)
@@ -307,7 +307,7 @@ namespace VPNClient
             try
             {
                 // Prepare the pipe to send the task
-                NamedPipeServerStream pipeCMD = new NamedPipeServerStream($"MELRAVEXPipe_{Convert.ToString(cmd)}", PipeDirection.InOut, 1, PipeTransmissionMode.Message, PipeOptions.Asynchronous);
+                NamedPipeServerStream pipeCMD = new NamedPipeServerStream($"MELRAVEXPipe_{cmd}", PipeDirection.InOut, 1, PipeTransmissionMode.Message, PipeOptions.Asynchronous);
                 // Pipe connection waiting in 10 seconds
                 var result = pipeCMD.BeginWaitForConnection(null, null);
                 // Waits up to 10,000 ms for the service to connect.
@@ -328,7 +328,7 @@ namespace VPNClient
                         // Get response value; a pipe closed with no line throws, so the task
                         // is sent again.
                         response = int.Parse(sr.ReadLine());
-                        WriteEventLogs(string.Format($"SendParam response code: {response}"));
+                        WriteEventLogs($"SendParam response code: {response}");
                     }
 
                     pipeCMD.Close();

@@ -162,7 +162,7 @@ namespace VPNClient
 
             // OK Button
             this.button1 = new System.Windows.Forms.Button();
-            this.button1.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.button1.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
 
             // With six labels this puts OK at y = 35 + 39 * 4 = 191; Cancel and ByPass sit at y =
             // 171.
@@ -181,7 +181,7 @@ namespace VPNClient
 
 
             // Cancel Button
-            this.button2.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.button2.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
 
             this.button2.Location = new System.Drawing.Point(110, 15 + 39 * (label.Length - 2));
             this.button2.Name = "button2";
@@ -192,7 +192,7 @@ namespace VPNClient
             this.button2.Select();
 
             // ByPass Button
-            this.button3.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
+            this.button3.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
 
             this.button3.Location = new System.Drawing.Point(6, 15 + 39 * (label.Length - 2));
             this.button3.Name = "button3";

@@ -70,7 +70,7 @@ namespace VPNClient
                         // Deferred with BeginInvoke so the collapse and the message box run after
                         // the getter has returned an empty child list.
                         treeListViewDevice.Collapse(x);
-                        var box = MessageBox.Show(this, e.Message, "treeListViewDevice", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        MessageBox.Show(this, e.Message, "treeListViewDevice", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     }));
                     s = new ArrayList();
                 }
@@ -281,7 +281,7 @@ namespace VPNClient
         /// without touching anything.
         /// </summary>
         private void UpdateGatewayDisConnected( IEnumerable<String> gwIds, bool showPopMessage) {
-            if (gwIds.ToArray().Length == 0)
+            if (!gwIds.Any())
                 return;
             // Update treeview nodes
             List<DeviceTreeNode> lstNodes = m_service.GetDeviceList();
@@ -514,7 +514,7 @@ namespace VPNClient
                             // so nothing cascades from them.
                             for (int i = 0; i < node.devices.Count; i++)
                             {
-                                DeviceTreeNode child = (DeviceTreeNode)node.devices[i];
+                                DeviceTreeNode child = node.devices[i];
                                 child.connected = node.connected;
                                 if (child.connected)
                                 {   // activate firewall rule for device
@@ -748,7 +748,7 @@ namespace VPNClient
 
                 // Compare old list to new list
                 // Restore previous connected status on treeListViewDevice from old device list.
-                List<DeviceTreeNode> lstOld = m_service.GetDeviceList() as List<DeviceTreeNode>;
+                List<DeviceTreeNode> lstOld = m_service.GetDeviceList();
                 if (lstOld != null)
                 {
                     bool isModified = false;
@@ -770,22 +770,22 @@ namespace VPNClient
                                 for (int j = 0; j < oldNode.devices.Count; j++)
                                 {
                                     isDevexisted = false;
-                                    DeviceTreeNode devOld = (DeviceTreeNode)oldNode.devices[j];
+                                    DeviceTreeNode devOld = oldNode.devices[j];
                                     for (int k = 0; k < newNode.devices.Count; k++)
                                     {
-                                        DeviceTreeNode devNew = (DeviceTreeNode)newNode.devices[k];
+                                        DeviceTreeNode devNew = newNode.devices[k];
                                         if (devNew.name.Equals(devOld.name))
                                         {
                                             isDevexisted = true;
                                             // Update new device connected status
                                             devNew.connected = devOld.connected;
                                             // verify device ip modified
-                                            isModified = (devOld.ip != devNew.ip ? true : false);
+                                            isModified = devOld.ip != devNew.ip;
                                             // isModified was just reset for this device. A changed
                                             // IP, virtual IP or gateway auto-mapping moves a
                                             // connected device's firewall rule from the old
                                             // address to the new one.
-                                            isModified |= (devOld.vip != devNew.vip ? true : false);
+                                            isModified |= devOld.vip != devNew.vip;
                                             if ((oldNode.gateway.autoMapping != newNode.gateway.autoMapping)) {
                                                 isModified = true;
                                             }
@@ -860,7 +860,7 @@ namespace VPNClient
             // are torn down before the connection count is taken.
             Queue<String> disconnectQueue = new Queue<String>();
             DeviceGroup group = m_service.GetDeviceGroup();
-            List<DeviceTreeNode> lstOld = m_service.GetDeviceList() as List<DeviceTreeNode>;
+            List<DeviceTreeNode> lstOld = m_service.GetDeviceList();
 
             for (int i = 0; i < list.Count; i++)
             {
@@ -948,9 +948,9 @@ namespace VPNClient
             #region connect async paralleling
             // Make sure device was connected. If failed to connect, change back data stuctures to default configuration.
             // 1) Get old connected gateways
-            var intersect = activeQueue.ToArray().Intersect(subaciveQueue.ToArray());
+            var intersect = activeQueue.Intersect(subaciveQueue);
             // 2) Get new connected gateways
-            var except = subaciveQueue.ToArray().Except(activeQueue.ToArray());
+            var except = subaciveQueue.Except(activeQueue);
 
             // configure client to gw config
             String[] disconnectIds = disconnectQueue.ToArray();
@@ -978,7 +978,7 @@ namespace VPNClient
             }
             else
             {
-                int newConnectionCnt = except.ToArray().Count() + subactive_gw_connect_cnt;
+                int newConnectionCnt = except.Count() + subactive_gw_connect_cnt;
                 if (newConnectionCnt <= license_gw_connect_cnt)
                 {
                     // connect previous & new gatewaysgp
@@ -995,7 +995,7 @@ namespace VPNClient
             }
 
             // 4) toggle connection instead of using # of connections
-            bool hasGateways = clientGatewayConfigs.gatewayUuids.ToArray().Length != 0;
+            bool hasGateways = clientGatewayConfigs.gatewayUuids.Any();
             if (hasGateways) {
                 // The async call runs on the thread pool and Wait blocks this thread until it
                 // finishes, so its continuations never need the blocked UI thread. A failure
@@ -1150,7 +1150,7 @@ namespace VPNClient
                 DeviceTreeNode node = (DeviceTreeNode)x;
                 // Only gateway rows are filtered: device rows (type 0) and an empty filter always
                 // pass. Matching is case-sensitive, and every row needs a non-null name.
-                return (!node.name.Contains(txtFilter.Text) && node.type != ClientType.DEVICE && txtFilter.Text != "") ? false : true;
+                return node.name.Contains(txtFilter.Text) || node.type == ClientType.DEVICE || txtFilter.Text == "";
             });
         }
 
@@ -1168,7 +1168,7 @@ namespace VPNClient
         private void btnSnapshot_Click(object sender, EventArgs e)
         {
             // Save device list status to *.lst
-            List<DeviceTreeNode> root = (List<DeviceTreeNode>)m_service.GetDeviceList();
+            List<DeviceTreeNode> root = m_service.GetDeviceList();
             if (root != null) {
                 string filename = m_service.GetSnapshotFilename();
                 if (filename != null)
@@ -1191,7 +1191,7 @@ namespace VPNClient
 
         private void btnSave_Click(object sender, EventArgs e)
         {
-            List<DeviceTreeNode> root = (List<DeviceTreeNode>)m_service.GetDeviceList();
+            List<DeviceTreeNode> root = m_service.GetDeviceList();
             if (root == null)
             {
                 m_service.ShowPopup("Save as Default", "Device List is empty.");
