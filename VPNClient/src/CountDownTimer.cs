@@ -16,12 +16,11 @@ namespace VPNClient
         public event EventHandler<string> OnTimeEnd;
 
         /// <summary>
-        /// The constructor stores the value as given in time_stamp, which the ticks treat as
-        /// milliseconds, so a value of 60 expires after one tick.
+        /// Takes the remaining time in milliseconds, so a value of 60 expires after one tick.
         /// </summary>
-        public CountDownTimer(double totalseconds)
+        public CountDownTimer(double totalMilliseconds)
         {
-            time_stamp = totalseconds;
+            time_stamp = totalMilliseconds;
         }
 
         public void StartCountDownTimer()
@@ -64,10 +63,10 @@ namespace VPNClient
         /// <summary>
         /// Stops first so only one timer ticks against the new remaining time.
         /// </summary>
-        public void SimpleRestartCountDownTimer(double totalseconds)
+        public void SimpleRestartCountDownTimer(double totalMilliseconds)
         {
             SimpleStopCountDownTimer();
-            time_stamp = totalseconds;
+            time_stamp = totalMilliseconds;
             SimpleStartCountDownTimer();
         }
 

@@ -307,7 +307,7 @@ namespace VPNClient
 
 
         //檢查路徑是否同一個
-        private bool CheckSameDir(Process proces)
+        private bool CheckSameDir(Process process)
         {
 
 
@@ -316,7 +316,7 @@ namespace VPNClient
             String currentPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
             // MainModule can throw for processes this one cannot inspect. Paths are compared as
             // exact, case-sensitive strings.
-            String exePath = System.IO.Path.GetDirectoryName(proces.MainModule.FileName);
+            String exePath = System.IO.Path.GetDirectoryName(process.MainModule.FileName);
 
 
 

@@ -237,7 +237,7 @@ namespace VPNClient
             worker.Wait();
         }
 
-        // Adda task to the task queue
+        // Add a task to the task queue
         public bool SetTask(int cmd, string[] param)
         {
             try
@@ -280,7 +280,7 @@ namespace VPNClient
 
         #region Send tasks
         /// <summary>
-        /// Send commands to DravoNexService
+        /// Send commands to MELRAVEXService
         /// </summary>
         /// <param name="cmd">Send command</param>
         private void SendCmd(int cmd)

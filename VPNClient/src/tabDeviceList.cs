@@ -20,12 +20,12 @@ namespace VPNClient
         /// Uuid of the gateway chosen in the broadcast/multicast selector; both null and "" mean
         /// none.
         /// </summary>
-        private string m_opvnTunnelUuid;
+        private string m_ovpnTunnelUuid;
 
         /// <summary>
         /// Holds the last connect task and is read only right after it is assigned.
         /// </summary>
-        private Task<ActivationResponse> async_responce;
+        private Task<ActivationResponse> async_response;
 
         // Name cell fonts, shared by every cell format.
         private static readonly Font deviceFont = new Font("Verdana", 9, FontStyle.Regular);
@@ -357,15 +357,15 @@ namespace VPNClient
                             if (setDisconnect) {
                                 // clear app connection status
                                 lstNodes[i].connected = false;
-                                if (m_opvnTunnelUuid == lstNodes[i].gateway.uuid)
+                                if (m_ovpnTunnelUuid == lstNodes[i].gateway.uuid)
                                 {
-                                    // m_opvnTunnelUuid only matches after a pick from the
+                                    // m_ovpnTunnelUuid only matches after a pick from the
                                     // populated drop-down, so index 0 ("None") exists. Changing
                                     // the index raises SelectedIndexChanged, which already
                                     // disconnects the VPN; the lines below then clear the id to
                                     // null.
                                     cbxL2L3BroadMulticast.SelectedIndex = 0;
-                                    m_opvnTunnelUuid = null;
+                                    m_ovpnTunnelUuid = null;
                                     m_service.DisconnectVPN();
                                 }
                                 // Deactivate Client to GW connect-bit in MRC server.
@@ -491,10 +491,10 @@ namespace VPNClient
                                 m_service.DisConnectClientToGateway(node.uuid);
                                 // Closing the gateway that carries the broadcast/multicast VPN
                                 // also drops that VPN and resets the selector to "None".
-                                if (node.uuid == m_opvnTunnelUuid)
+                                if (node.uuid == m_ovpnTunnelUuid)
                                 {
                                     cbxL2L3BroadMulticast.SelectedIndex = 0;
-                                    m_opvnTunnelUuid = null;
+                                    m_ovpnTunnelUuid = null;
                                     m_service.DisconnectVPN();
                                 }
                             }
@@ -852,10 +852,10 @@ namespace VPNClient
             //list treenode
             Queue<String> activeQueue = new Queue<String>();
             // activeQueue holds snapshot gateways still on the server that the current list shows
-            // connected, and subaciveQueue those marked connected in the snapshot. So the
+            // connected, and subactiveQueue those marked connected in the snapshot. So the
             // Intersect below gives the gateways that stay connected, and Except those that the
             // snapshot newly connects.
-            Queue<String> subaciveQueue = new Queue<String>();
+            Queue<String> subactiveQueue = new Queue<String>();
             // Gateways the snapshot leaves unconnected but the current list shows connected. They
             // are torn down before the connection count is taken.
             Queue<String> disconnectQueue = new Queue<String>();
@@ -883,7 +883,7 @@ namespace VPNClient
                         if (cgateway.status == 0) gateway.status = (int)DeviceTreeNode.Status.Offline;
                         if (gateway.connected)
                         {
-                            subaciveQueue.Enqueue(gateway.uuid);
+                            subactiveQueue.Enqueue(gateway.uuid);
                         }
                         else {
                             //  check gateway connection in old list
@@ -948,9 +948,9 @@ namespace VPNClient
             #region connect async paralleling
             // Make sure device was connected. If failed to connect, change back data stuctures to default configuration.
             // 1) Get old connected gateways
-            var intersect = activeQueue.Intersect(subaciveQueue);
+            var intersect = activeQueue.Intersect(subactiveQueue);
             // 2) Get new connected gateways
-            var except = subaciveQueue.Except(activeQueue);
+            var except = subactiveQueue.Except(activeQueue);
 
             // configure client to gw config
             String[] disconnectIds = disconnectQueue.ToArray();
@@ -982,7 +982,7 @@ namespace VPNClient
                 if (newConnectionCnt <= license_gw_connect_cnt)
                 {
                     // connect previous & new gatewaysgp
-                    clientGatewayConfigs.gatewayUuids = subaciveQueue.ToArray();
+                    clientGatewayConfigs.gatewayUuids = subactiveQueue.ToArray();
                 }
                 else
                 {
@@ -1000,17 +1000,17 @@ namespace VPNClient
                 // The async call runs on the thread pool and Wait blocks this thread until it
                 // finishes, so its continuations never need the blocked UI thread. A failure
                 // surfaces here as an AggregateException.
-                async_responce = Task.Run(async () => await m_service.ConnectClientToGatewaysAsync(clientGatewayConfigs));            
-                async_responce.Wait();
+                async_response = Task.Run(async () => await m_service.ConnectClientToGatewaysAsync(clientGatewayConfigs));            
+                async_response.Wait();
             }
             // handle false tunnel control gateways
             Queue<String> tunnelQueue = new Queue<String>();
-            // With no ids the server is not called and async_responce may still hold an older
+            // With no ids the server is not called and async_response may still hold an older
             // task, so the result is read only when hasGateways is set.
-            ActivationResponse responce = hasGateways ? async_responce.Result : null;
-            if (responce != null && responce.falseTunnelUuids != null)
+            ActivationResponse response = hasGateways ? async_response.Result : null;
+            if (response != null && response.falseTunnelUuids != null)
             {
-                foreach (String uuid in responce.falseTunnelUuids)
+                foreach (String uuid in response.falseTunnelUuids)
                 {
                     for (int i = 0; i < list.Count; i++)
                     {
@@ -1287,7 +1287,7 @@ namespace VPNClient
             string selectedOptionName = cbxL2L3BroadMulticast.SelectedItem.ToString();
             if (index == 0)
             {
-                m_opvnTunnelUuid = "";
+                m_ovpnTunnelUuid = "";
                 MainForm.GetInstance().SetL2L3BroadMulticastStatusBar(false);
                 m_service.DisconnectVPN();
             }
@@ -1302,18 +1302,18 @@ namespace VPNClient
                         if (selectedOptionName == nodes[i].name)
                         {
                             // Re-picking the current gateway does nothing. Matching is by name, so
-                            // with duplicate names m_opvnTunnelUuid ends as the last matching
+                            // with duplicate names m_ovpnTunnelUuid ends as the last matching
                             // gateway.
-                            if (nodes[i].uuid != m_opvnTunnelUuid)
+                            if (nodes[i].uuid != m_ovpnTunnelUuid)
                             {
                                 // Save ovpn connected Uuid
-                                m_opvnTunnelUuid = nodes[i].uuid;
+                                m_ovpnTunnelUuid = nodes[i].uuid;
                                 // close tun0 for device connection
                                 m_service.DisconnectVPN();
                                 // ConnectOVPN runs on the thread pool without being awaited,
                                 // with the uuid picked now.
-                                Console.WriteLine("ConnectOVPN: " + m_opvnTunnelUuid);
-                                string tunnelUuid = m_opvnTunnelUuid;
+                                Console.WriteLine("ConnectOVPN: " + m_ovpnTunnelUuid);
+                                string tunnelUuid = m_ovpnTunnelUuid;
                                 // Connect to new vpn server
                                 Task.Run(() => m_service.ConnectOVPN(tunnelUuid, selectedOptionName));
                             }
