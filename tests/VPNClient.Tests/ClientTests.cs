@@ -17,7 +17,7 @@ using static VPNClient.Tests.Gui;
 namespace VPNClient.Tests
 {
     /// <summary>
-    /// The client's jobs, driven through its own window against the stand-ins that test.sh starts.
+    /// What the client does, driven through its own window against the stand-ins that test.sh starts.
     /// </summary>
     public class ClientTests : IDisposable
     {

@@ -12,7 +12,7 @@ using static VPNClient.Tests.Gui;
 namespace VPNClient.Tests
 {
     /// <summary>
-    /// The parts that the client's jobs rest on: Sender's log and retries, client.cfg, the virtual
+    /// The parts that the client's features rest on: Sender's log and retries, client.cfg, the virtual
     /// IP rule, the service registration at start, and JaltaRel's crash log.
     /// </summary>
     public class PartsTests
